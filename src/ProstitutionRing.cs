@@ -1,0 +1,64 @@
+using System;
+
+using GTA;
+using GTA.Native;
+using System.Windows.Forms;
+using System.Drawing;
+
+using RealLife;
+
+namespace RealLife
+{
+    /// <summary>
+    /// No Tick handler is attached in the constructor, so UpdateFlow only runs if something else
+    /// calls it.
+    /// </summary>
+    class ProstitutionRing : GTA.Script
+    {
+        Ped[] Hookers;
+
+        int HookerUpdate = 0;
+        public Functions f = new Functions();
+        int[] Stats = new int[5];
+
+        public ProstitutionRing()
+        {
+
+        }
+
+        public void UpdateFlow(object sender, EventArgs a)
+        {
+            if(HookerUpdate == 0)
+                GetAllHookers();
+            else
+                HookerUpdate -=100;
+        }
+
+        /// <summary>
+        /// The array is sized to every ped in the world; slots after the last match stay null.
+        /// </summary>
+        private void GetAllHookers()
+        {
+            Ped[] Allpeds;
+            Allpeds = World.GetAllPeds();
+            int cnt = 0;
+
+            Hookers = new Ped[Allpeds.Length];
+
+            foreach (Ped ped in Allpeds)
+            {
+                if(ped.RelationshipGroup == RelationshipGroup.Prostitute && ped.isAliveAndWell)
+                {
+                   // A blip is attached on every rescan, so a ped still present at the next scan
+                   // gets another one.
+                   Blip b = ped.AttachBlip();
+                   b.Color = BlipColor.Pink;
+                    Hookers[cnt] = ped;
+                    cnt++;
+                }
+            }
+            // With 100 ms steps this is 10 calls before the next rescan.
+            HookerUpdate = 1000;
+        }
+    }
+}
