@@ -8,6 +8,7 @@ using GTA.Native;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
+using Font = GTA.Font;
 
 using RealLife;
 

@@ -9,10 +9,6 @@ using RealLife;
 
 namespace RealLife
 {
-    /// <summary>
-    /// No Tick handler is attached in the constructor, so UpdateFlow only runs if something else
-    /// calls it.
-    /// </summary>
     class ProstitutionRing : GTA.Script
     {
         Ped[] Hookers;
@@ -23,7 +19,8 @@ namespace RealLife
 
         public ProstitutionRing()
         {
-
+            Interval = 100;
+            Tick += new EventHandler(UpdateFlow);
         }
 
         public void UpdateFlow(object sender, EventArgs a)

@@ -309,7 +309,7 @@ namespace RealLife
                             {
                                 // Each damaged part cuts what is left, so the cuts stack: a price
                                 // of 10000 with all three below 850 becomes 2500, then 250, then
-                                // 37 (integer division).
+                                // 38 (integer division).
                                 if (_vehicle.Health < 850f)
                                     _vehicleValue -= (_vehicleValue * 75) / 100;
 
