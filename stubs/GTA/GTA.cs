@@ -291,6 +291,7 @@ namespace GTA
 
         public void LeaveVehicle()
         {
+            // The ped stays where the vehicle is.
             Position = Position;
             CurrentVehicle = null;
             Console.WriteLine("Ped.LeaveVehicle");
