@@ -11,7 +11,7 @@ namespace RealLife
 {
     class ProstitutionRing : GTA.Script
     {
-        Ped[] Hookers;
+        Ped[] Hookers = new Ped[0];
 
         int HookerUpdate = 0;
         public Functions f = new Functions();
@@ -39,6 +39,8 @@ namespace RealLife
             Ped[] Allpeds;
             Allpeds = World.GetAllPeds();
             int cnt = 0;
+            // The last scan's matches, which carry their blip already.
+            Ped[] Marked = Hookers;
 
             Hookers = new Ped[Allpeds.Length];
 
@@ -46,10 +48,11 @@ namespace RealLife
             {
                 if(ped.RelationshipGroup == RelationshipGroup.Prostitute && ped.isAliveAndWell)
                 {
-                   // A blip is attached on every rescan, so a ped still present at the next scan
-                   // gets another one.
-                   Blip b = ped.AttachBlip();
-                   b.Color = BlipColor.Pink;
+                   if(Array.IndexOf(Marked, ped) < 0)
+                   {
+                       Blip b = ped.AttachBlip();
+                       b.Color = BlipColor.Pink;
+                   }
                     Hookers[cnt] = ped;
                     cnt++;
                 }

@@ -121,6 +121,11 @@ namespace RealLife.Tests
             Blip blip = Assert.Single(Blip.GetAllBlipsOfType(BlipType.Ped));
             Assert.Equal(BlipColor.Pink, blip.Color);
             Assert.Equal(1f, blip.Position.X);
+
+            // The rescan a second later leaves her with the one blip.
+            for (int i = 0; i < 11; i++)
+                ring.RaiseTick();
+            Assert.Single(Blip.GetAllBlipsOfType(BlipType.Ped));
         }
 
         [Fact]
