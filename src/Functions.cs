@@ -67,8 +67,7 @@ namespace RealLife
 		{
 			// The upper bound is exclusive: (100, 500) gives 100 to 499. Equal bounds always give
 			// _min, and _min above _max throws.
-			int value = random.Next(_min, _max);
-			Player.Money += value;
+			Player.Money += random.Next(_min, _max);
 		}
 
 		public void TeleportPlayer(Vector3 _position, float _heading)
@@ -157,9 +156,7 @@ namespace RealLife
 
 		public Pickup CreateWeaponPickup(Vector3 _position, Weapon _weapon, int _value)
 		{
-			Pickup _created = Pickup.CreateWeaponPickup(_position, _weapon, _value);
-			return _created;
-
+			return Pickup.CreateWeaponPickup(_position, _weapon, _value);
 		}
 
 		public Blip MakeBlip(Vector3 _position, BlipIcon _icon, string _name, BlipColor _color, float _less = 0f)
