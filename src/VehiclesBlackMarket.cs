@@ -392,7 +392,7 @@ namespace RealLife
         /// </summary>
         private bool CheckTimer(bool inZone = false)
         {
-            if (timer > 0 && inZone != false && CoolDownTime > 0)
+            if (timer > 0 && inZone && CoolDownTime > 0)
             {
                 // Whole seconds left, rounded down: 2900 ms shows as 2.
                 f.SetShowText(Wait1Text + ' ' + timer / 1000 + ' ' + Wait2Text, 3);
