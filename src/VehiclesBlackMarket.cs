@@ -132,8 +132,8 @@ namespace RealLife
                         lastVehicle.Delete();
             }
 
-            // count is reset before each ground, air and sea pass; the count < 5 guard never trips
-            // for these arrays of 5 and 3 spots.
+            // count is reset before each ground, air and sea pass; the count < spotCount guard
+            // never trips for these arrays of 5 and 3 spots.
             count = 0;
 
             if (currentPlayer.isInVehicle())
@@ -145,7 +145,7 @@ namespace RealLife
                 {
                     foreach (Vector3 spot in spots)
                     {
-                        if (count < 5)
+                        if (count < spotCount)
                         {
                             // The settings file is reloaded on every spot check, so prices edited
                             // in the INI take effect without restarting; the price is keyed by the
@@ -171,7 +171,7 @@ namespace RealLife
                 {
                     foreach (Vector3 spot in helispots)
                     {
-                        if (count < 5)
+                        if (count < spotCount)
                         {
                             f.iniSetVBM.Load();
                             vehiclePrice = f.iniSetVBM.GetValueInteger(currentVehicle.Model.ToString(), "AIR_VEHICLE", 0);
@@ -192,7 +192,7 @@ namespace RealLife
                 {
                     foreach (Vector3 spot in boatspots)
                     {
-                        if (count < 5)
+                        if (count < spotCount)
                         {
                             f.iniSetVBM.Load();
                             vehiclePrice = f.iniSetVBM.GetValueInteger(currentVehicle.Model.ToString(), "SEA_VEHICLE", 0);
