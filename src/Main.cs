@@ -90,7 +90,7 @@ namespace RealLife
         {
             Ped playerChar = Player.Character;
             string minutes;
-            string time2;
+            string clock;
             
             // only check for drawing of phone texture if our phone is upen
             // only drawn when user is alive and not in any animation state to prevent the phone from disappearing when it shouldn't
@@ -115,9 +115,9 @@ namespace RealLife
                 else 
                     minutes = World.CurrentDayTime.Minutes.ToString();
 
-                time2 = World.CurrentDayTime.Hours.ToString() + ':' + minutes;
+                clock = World.CurrentDayTime.Hours.ToString() + ':' + minutes;
 
-                e.Graphics.DrawText(time2, 191, 82, Color.FromArgb(255, 5, 162, 212), time);   
+                e.Graphics.DrawText(clock, 191, 82, Color.FromArgb(255, 5, 162, 212), time);   
 
                 e.Graphics.DrawText(Game.CurrentEpisode.ToString().ToUpper(), 45, index, Color.WhiteSmoke, title);  
 
